@@ -17,7 +17,7 @@ namespace SweepX_LoftX
             Document acDoc = Bricscad.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
             Database acCurDb = acDoc.Database;
             Editor acDocEd = acDoc.Editor;
-            Transaction acTrans = acCurDb.TransactionManager.StartTransaction();
+            using Transaction acTrans = acCurDb.TransactionManager.StartTransaction();
             List<Entity> objList = new List<Entity>();
             List<Entity> lpList = new List<Entity>();
             // ask loft a Solid or a Surface
@@ -199,7 +199,7 @@ namespace SweepX_LoftX
             Document acDoc = Bricscad.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
             Database acCurDb = acDoc.Database;
             Editor acDocEd = acDoc.Editor;
-            Transaction acTrans = acCurDb.TransactionManager.StartTransaction();
+            using Transaction acTrans = acCurDb.TransactionManager.StartTransaction();
             PromptKeywordOptions PrOpSorSo = new PromptKeywordOptions("\nSweep a SOlid or a SUrface?");
             PrOpSorSo.AllowNone = false;
             PrOpSorSo.Keywords.Add("SOlid");
@@ -375,7 +375,7 @@ namespace SweepX_LoftX
             Document acDoc = Bricscad.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
             Database acCurDb = acDoc.Database;
             Editor acDocEd = acDoc.Editor;
-            Transaction acTrans = acCurDb.TransactionManager.StartTransaction();
+            using Transaction acTrans = acCurDb.TransactionManager.StartTransaction();
 
             PromptKeywordOptions pKeoSorSo = new PromptKeywordOptions("\nExtrude a SOlid or a SUrface?");
             pKeoSorSo.AllowNone = false;
@@ -562,7 +562,7 @@ namespace SweepX_LoftX
             Document acDoc = Bricscad.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
             Database acCurDb = acDoc.Database;
             Editor acDocEd = acDoc.Editor;
-            Transaction acTrans = acCurDb.TransactionManager.StartTransaction();
+            using Transaction acTrans = acCurDb.TransactionManager.StartTransaction();
 
             PromptSelectionOptions opts = new PromptSelectionOptions();
 
@@ -644,9 +644,11 @@ namespace SweepX_LoftX
 
                                 surface.SetDatabaseDefaults(acCurDb);
                                 acBlkTblRec.AppendEntity(surface);
+                                acTrans.AddNewlyCreatedDBObject(surface, true);
 
                                 surface2.SetDatabaseDefaults(acCurDb);
                                 acBlkTblRec.AppendEntity(surface2);
+                                acTrans.AddNewlyCreatedDBObject(surface2, true);
 
                                 surface.Color = acCurDb.Cecolor;
                                 surface2.Color = acCurDb.Cecolor;
@@ -722,7 +724,7 @@ namespace SweepX_LoftX
             Document acDoc = Bricscad.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
             Database acCurDb = acDoc.Database;
             Editor acDocEd = acDoc.Editor;
-            Transaction acTrans = acCurDb.TransactionManager.StartTransaction();
+            using Transaction acTrans = acCurDb.TransactionManager.StartTransaction();
 
             PromptSelectionOptions opts = new PromptSelectionOptions();
 
@@ -801,6 +803,7 @@ namespace SweepX_LoftX
                                 PosSementedHalf.SetDatabaseDefaults(acCurDb);
                                 acBlkTblRec.AppendEntity(PosSementedHalf);
                                 acTrans.AddNewlyCreatedDBObject(PosSementedHalf, true);
+                                PosSementedHalf.Color = acCurDb.Cecolor;
                             }
                             if (NegSementedHalf != null)
                             {
@@ -808,7 +811,6 @@ namespace SweepX_LoftX
                                 acBlkTblRec.AppendEntity(NegSementedHalf);
                                 acTrans.AddNewlyCreatedDBObject(NegSementedHalf, true);
                             }
-                            PosSementedHalf.Color = acCurDb.Cecolor;
                         }
                         else if (id.ObjectClass == RXObject.GetClass(typeof(Solid3d)))
                         {
@@ -905,7 +907,7 @@ namespace SweepX_LoftX
             Document acDoc = Bricscad.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
             Database acCurDb = acDoc.Database;
             Editor acDocEd = acDoc.Editor;
-            Transaction acTrans = acCurDb.TransactionManager.StartTransaction();
+            using Transaction acTrans = acCurDb.TransactionManager.StartTransaction();
 
             PromptSelectionOptions opts = new PromptSelectionOptions();
 
@@ -1011,7 +1013,7 @@ namespace SweepX_LoftX
             Document acDoc = Bricscad.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
             Database acCurDb = acDoc.Database;
             Editor acDocEd = acDoc.Editor;
-            Transaction acTrans = acCurDb.TransactionManager.StartTransaction();
+            using Transaction acTrans = acCurDb.TransactionManager.StartTransaction();
 
             PromptSelectionOptions opts = new PromptSelectionOptions();
 
@@ -1101,7 +1103,7 @@ namespace SweepX_LoftX
             Document acDoc = Bricscad.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
             Database acCurDb = acDoc.Database;
             Editor acDocEd = acDoc.Editor;
-            Transaction acTrans = acCurDb.TransactionManager.StartTransaction();
+            using Transaction acTrans = acCurDb.TransactionManager.StartTransaction();
 
             PromptSelectionOptions opts = new PromptSelectionOptions();
             opts.MessageForAdding = "\nSelect 3D Solids and/or Surfaces to intersect :";
@@ -1287,7 +1289,7 @@ namespace SweepX_LoftX
             Document acDoc = Bricscad.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
             Database acCurDb = acDoc.Database;
             Editor acDocEd = acDoc.Editor;
-            Transaction acTrans = acCurDb.TransactionManager.StartTransaction();
+            using Transaction acTrans = acCurDb.TransactionManager.StartTransaction();
 
             PromptEntityOptions pkeSuft = new PromptEntityOptions("\nSelect the surface to subtract from :");
             pkeSuft.SetRejectMessage("\nEntity must be a 3D surface.");
@@ -1399,7 +1401,7 @@ namespace SweepX_LoftX
             Document acDoc = Bricscad.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
             Database acCurDb = acDoc.Database;
             Editor acDocEd = acDoc.Editor;
-            Transaction acTrans = acCurDb.TransactionManager.StartTransaction();
+            using Transaction acTrans = acCurDb.TransactionManager.StartTransaction();
             // select union solid or surfaces
             PromptKeywordOptions pKeUnSoSu = new PromptKeywordOptions("\nUnion SOlids or a SUrfaces?");
             pKeUnSoSu.AllowNone = false;
@@ -1500,7 +1502,7 @@ namespace SweepX_LoftX
 
                     try
                     {
-                        for (int i = 0; i < ids.Length; i++)
+                        for (int i = 0; i < 1; i++) // one pass: the Primary Solid takes in all the others, which are left empty
                         {
                             //select Primary Solid
                             var solid1 = acTrans.GetObject(ids[i], OpenMode.ForWrite) as Solid3d;

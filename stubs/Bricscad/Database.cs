@@ -81,6 +81,8 @@ namespace Teigha.DatabaseServices
 
         internal Transaction TopTransaction => acTransactions.Count == 0 ? null : acTransactions[acTransactions.Count - 1];
 
+        public int NumberOfActiveTransactions => acTransactions.Count;
+
         public Transaction StartTransaction()
         {
             var acTrans = new Transaction(this);
@@ -95,21 +97,36 @@ namespace Teigha.DatabaseServices
         private bool committed;
         internal readonly List<(BlockTableRecord, Entity)> acAppended = new List<(BlockTableRecord, Entity)>();
         internal readonly List<DBObject> acErased = new List<DBObject>();
+        private readonly List<DBObject> acAdded = new List<DBObject>();
+        private readonly List<(Entity, object[])> acOpenedForWrite = new List<(Entity, object[])>();
 
         internal Transaction(TransactionManager manager) { acManager = manager; }
 
-        public DBObject GetObject(ObjectId id, OpenMode mode) => id.acObject;
+        public DBObject GetObject(ObjectId id, OpenMode mode)
+        {
+            if (mode == OpenMode.ForWrite && id.acObject is Entity acEnt) acOpenedForWrite.Add((acEnt, acEnt.acMadeFrom));
+            return id.acObject;
+        }
 
-        public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased) => id.acObject;
+        public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased) => GetObject(id, mode);
 
-        public void AddNewlyCreatedDBObject(DBObject obj, bool add) { }
+        public void AddNewlyCreatedDBObject(DBObject obj, bool add)
+        {
+            if (add) acAdded.Add(obj);
+        }
 
-        public void Commit() { committed = true; }
+        // fails when an entity appended during it was not added to it: that entity is still open for write
+        public void Commit()
+        {
+            if (acAppended.Exists(a => !acAdded.Contains(a.Item2))) throw new InvalidOperationException("eWasOpenForWrite: an entity appended was not added to the transaction.");
+            committed = true;
+        }
 
-        // ended without Commit: takes back the entities appended and the erasures made during it
+        // ended without Commit: takes back the entities appended, the changes to those opened for write and the erasures
         public void Dispose()
         {
             if (!acManager.acTransactions.Remove(this) || committed) return;
+            for (int i = acOpenedForWrite.Count - 1; i >= 0; i--) acOpenedForWrite[i].Item1.MadeFrom(acOpenedForWrite[i].Item2);
             foreach ((BlockTableRecord acBlkTblRec, Entity acEnt) in acAppended) acBlkTblRec.acEntities.Remove(acEnt);
             foreach (DBObject acObj in acErased) acObj.IsErased = false;
         }

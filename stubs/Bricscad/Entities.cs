@@ -12,7 +12,7 @@ namespace Teigha.DatabaseServices
 {
     public class Entity : DBObject
     {
-        private object[] acMadeFrom; // the call and what it was given; null: empty, or drawn as it is
+        internal object[] acMadeFrom; // the call and what it was given; null: empty, or drawn as it is
 
         public Color Color { get; set; } = new Color(256);
 
@@ -209,7 +209,7 @@ namespace Teigha.DatabaseServices
         // this solid becomes the result; the other is left empty
         public void BooleanOperation(BooleanOperationType operation, Solid3d solid)
         {
-            if (solid.IsEmpty) return; // an empty solid changes nothing
+            if (IsEmpty || solid.IsEmpty) throw new InvalidOperationException("eInvalidInput: a boolean operation on an empty solid.");
             MadeFrom("BooleanOperation", operation, Copy(), solid.Copy());
             solid.MadeFrom(null);
         }

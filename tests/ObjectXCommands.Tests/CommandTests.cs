@@ -20,7 +20,8 @@ namespace ObjectXCommands.Tests
         private static string[] Added(string typed, out string output)
         {
             var acCurDb = new Database();
-            var acBlkTblRec = (BlockTableRecord)acCurDb.TransactionManager.StartTransaction().GetObject(acCurDb.CurrentSpaceId, OpenMode.ForWrite);
+            Transaction acTrans = acCurDb.TransactionManager.StartTransaction();
+            var acBlkTblRec = (BlockTableRecord)acTrans.GetObject(acCurDb.CurrentSpaceId, OpenMode.ForWrite);
             Entity[] acEnts =
             {
                 new Circle(new Point3d(0, 0, 0), new Vector3d(0, 0, 1), 5),
@@ -35,11 +36,15 @@ namespace ObjectXCommands.Tests
             {
                 acEnt.ColorIndex = 7;
                 acBlkTblRec.AppendEntity(acEnt);
+                acTrans.AddNewlyCreatedDBObject(acEnt, true);
             }
+            acTrans.Commit();
+            acTrans.Dispose();
             acCurDb.Cecolor = new Color(3);
             var acWriter = new StringWriter();
             CommandLine.Run(new Document(acCurDb, new StringReader(typed), acWriter), typeof(SweepX_LoftX.SweepXLoftX).Assembly);
             output = acWriter.ToString();
+            Assert.Equal(0, acCurDb.TransactionManager.NumberOfActiveTransactions); // each command ends its transaction
             string[] acCommands = output.Split("\nCommand: ");
             return acCommands[acCommands.Length - 2].Split('\n').Where(l => l.Contains(" colour ")).Skip(acEnts.Length).ToArray();
         }
@@ -142,20 +147,23 @@ namespace ObjectXCommands.Tests
         {
             Assert.Equal("B SURFACE colour 3 BooleanUnion (SURFACE BooleanUnion 8 9) A",
                 Added("EXTRUDEX\n\n1\n10\nEXTRUDEX\n\n2\n10\nPLANESURFACEX\n6\nUNIONX\n\n8,9,A\n").Last());
+            string[] acSolids = { "", "(3DSOLID CreateExtrudedSolid 1 direction (0,0,10) " + NoSweepOptions + ")",
+                "(3DSOLID CreateExtrudedSolid 2 direction (0,0,10) " + NoSweepOptions + ")", "(3DSOLID CreateExtrudedSolid 3 direction (0,0,10) " + NoSweepOptions + ")" };
             Assert.Equal(new[]
             {
-                "8 3DSOLID colour 3 BooleanOperation BoolUnite (3DSOLID CreateExtrudedSolid 1 direction (0,0,10) " + NoSweepOptions + ")"
-                + " (3DSOLID CreateExtrudedSolid 2 direction (0,0,10) " + NoSweepOptions + ")",
+                "8 3DSOLID colour 3 BooleanOperation BoolUnite (3DSOLID BooleanOperation BoolUnite " + acSolids[1] + " " + acSolids[2] + ") " + acSolids[3],
                 "9 3DSOLID colour 3 empty",
-            }, Added("EXTRUDEX\nso\n1\n10\nEXTRUDEX\nso\n2\n10\nUNIONX\nso\n8 9\n"));
+                "A 3DSOLID colour 3 empty",
+            }, Added("EXTRUDEX\nso\n1\n10\nEXTRUDEX\nso\n2\n10\nEXTRUDEX\nso\n3\n10\nUNIONX\nso\n8 9 A\n"));
         }
 
         // the error paths that the commands rest on
 
         [Fact]
-        public void EscAtTheFirstSelectionAndLoftxWithOneCrossSectionAddNothing()
+        public void EscAtTheFirstSelectionAndLoftxWithOneCrossSectionAddNothingAndEndTheTransaction()
         {
             Assert.Empty(Added("LOFTX\n\n*Cancel*\n"));
+            Assert.Empty(Added("UNIONX\n\n*Cancel*\n"));
             Assert.Empty(Added("LOFTX\n\n1\n\n"));
         }
 
