@@ -15,6 +15,9 @@ namespace ObjectXCommands.Tests
         private const string NoSweepOptions = "Align=NoAlignment Bank=False BasePoint=(0,0,0) ScaleFactor=1 TwistAngle=0 DraftAngle=0 StartDraftDist=0 EndDraftDist=0";
         private const string SlicePlane = "plane (0,0,5) normal (0,0,1)";
 
+        // the copy, in a made-from record, of a solid extruded 10 up from circle n
+        private static string ExtrudedSolid(int n) => "(3DSOLID CreateExtrudedSolid " + n + " direction (0,0,10) " + NoSweepOptions + ")";
+
         // circles 1-3, lines 4 and 5, a planar 3D face 6 and a non-planar one 7, in colour 7; current colour 3.
         // Types the lines, and gives the entities added to that drawing, as listed after the last command.
         private static string[] Added(string typed, out string output)
@@ -95,7 +98,7 @@ namespace ObjectXCommands.Tests
         [Fact]
         public void SlicexSlicesASolidByThreePoints()
         {
-            string acSolid = "(3DSOLID CreateExtrudedSolid 1 direction (0,0,10) " + NoSweepOptions + ")";
+            string acSolid = ExtrudedSolid(1);
             Assert.Equal(new[]
             {
                 "8 3DSOLID colour 3 Slice " + acSolid + " by " + SlicePlane + " positive half",
@@ -147,11 +150,9 @@ namespace ObjectXCommands.Tests
         {
             Assert.Equal("B SURFACE colour 3 BooleanUnion (SURFACE BooleanUnion 8 9) A",
                 Added("EXTRUDEX\n\n1\n10\nEXTRUDEX\n\n2\n10\nPLANESURFACEX\n6\nUNIONX\n\n8,9,A\n").Last());
-            string[] acSolids = { "", "(3DSOLID CreateExtrudedSolid 1 direction (0,0,10) " + NoSweepOptions + ")",
-                "(3DSOLID CreateExtrudedSolid 2 direction (0,0,10) " + NoSweepOptions + ")", "(3DSOLID CreateExtrudedSolid 3 direction (0,0,10) " + NoSweepOptions + ")" };
             Assert.Equal(new[]
             {
-                "8 3DSOLID colour 3 BooleanOperation BoolUnite (3DSOLID BooleanOperation BoolUnite " + acSolids[1] + " " + acSolids[2] + ") " + acSolids[3],
+                "8 3DSOLID colour 3 BooleanOperation BoolUnite (3DSOLID BooleanOperation BoolUnite " + ExtrudedSolid(1) + " " + ExtrudedSolid(2) + ") " + ExtrudedSolid(3),
                 "9 3DSOLID colour 3 empty",
                 "A 3DSOLID colour 3 empty",
             }, Added("EXTRUDEX\nso\n1\n10\nEXTRUDEX\nso\n2\n10\nEXTRUDEX\nso\n3\n10\nUNIONX\nso\n8 9 A\n"));
