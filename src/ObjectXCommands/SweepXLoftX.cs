@@ -32,13 +32,13 @@ namespace SweepX_LoftX
             PromptSelectionOptions selCrvRegs = new PromptSelectionOptions(); // Select cross sections only !
             selCrvRegs.MessageForAdding = "\nSelect cross sections (Regions or Curves) in lofting order ";
             selCrvRegs.AllowDuplicates = false;
-            PromptSelectionResult acSSPrompt0 = acDocEd.GetSelection(selCrvRegs);
-            if (acSSPrompt0.Status == PromptStatus.Cancel) return;
-            if (acSSPrompt0.Status == PromptStatus.Error) return;
-            SelectionSet acSSet0 = acSSPrompt0.Value;
-            ObjectId[] acSSObjs0 = acSSet0.GetObjectIds();
+            PromptSelectionResult acSSPromptSecs = acDocEd.GetSelection(selCrvRegs);
+            if (acSSPromptSecs.Status == PromptStatus.Cancel) return;
+            if (acSSPromptSecs.Status == PromptStatus.Error) return;
+            SelectionSet acSSetSecs = acSSPromptSecs.Value;
+            ObjectId[] acSSObjsSecs = acSSetSecs.GetObjectIds();
 
-            foreach (ObjectId acSSObj in acSSObjs0)
+            foreach (ObjectId acSSObj in acSSObjsSecs)
             {
                 var acEnt = acTrans.GetObject(acSSObj, OpenMode.ForRead) as Entity;
                 objList.Add(acEnt);
@@ -48,12 +48,12 @@ namespace SweepX_LoftX
             optBuilder.NormalOption = LoftOptionsNormalOption.NoNormal;
             optBuilder.Ruled = false;
             Curve acLoftCurv = null;
-            bool isGuids3 = false;
-            bool isPath3 = false;
-            bool isSecOnly3 = true;
+            bool isGuides = false;
+            bool isPath = false;
+            bool isSecOnly = true;
             // options : guides path xsections settings
-            bool repeat3 = true;
-            while (repeat3 == true)
+            bool repeatOptions = true;
+            while (repeatOptions == true)
             {
                 PromptKeywordOptions pKeoPath = new PromptKeywordOptions("")
                 {
@@ -80,9 +80,9 @@ namespace SweepX_LoftX
                         var acEnt = acTrans.GetObject(acSSObj, OpenMode.ForRead) as Entity;
                         lpList.Add(acEnt);
                     }   // end foreach
-                    isGuids3 = true;
-                    isPath3 = false;
-                    isSecOnly3 = false;
+                    isGuides = true;
+                    isPath = false;
+                    isSecOnly = false;
                 }  // end if stringresult = guides
                 else if (pmtResPath.StringResult == "Path")
                 {
@@ -104,22 +104,22 @@ namespace SweepX_LoftX
                     else
                     {
                         acLoftCurv = tempPath;
-                        isPath3 = true;
-                        isGuids3 = false;
-                        isSecOnly3 = false;
+                        isPath = true;
+                        isGuides = false;
+                        isSecOnly = false;
                     }
                 }
                 else if (pmtResPath.StringResult == "Cross sections only")
                 {
-                    isSecOnly3 = true;
-                    isGuids3 = false;
-                    isPath3 = false;
+                    isSecOnly = true;
+                    isGuides = false;
+                    isPath = false;
                 }
                 else if (pmtResPath.StringResult == "Settings")
                 {
                     acDocEd.WriteMessage("\nRuled/Smooth fit/Closed/No normal/Normal to all sections/Normal to start section/Normal to end section/Normal to start+end sections/");
-                    bool repeat4 = true;
-                    while (repeat4 == true)
+                    bool repeatSettings = true;
+                    while (repeatSettings == true)
                     {
                         PromptKeywordOptions pKeoSettings = new PromptKeywordOptions("")
                         {
@@ -143,12 +143,12 @@ namespace SweepX_LoftX
                         else if (pkeResSe.StringResult == "N2STart") { optBuilder.NormalOption = LoftOptionsNormalOption.FirstNormal; }
                         else if (pkeResSe.StringResult == "N2End") { optBuilder.NormalOption = LoftOptionsNormalOption.LastNormal; }
                         else if (pkeResSe.StringResult == "N2SE") { optBuilder.NormalOption = LoftOptionsNormalOption.EndsNormal; }
-                        else repeat4 = false;
+                        else repeatSettings = false;
 
-                    }   // end while repeat4
+                    }   // end while repeatSettings
                 } // end settings
-                else repeat3 = false;
-            } // end while repeat3
+                else repeatOptions = false;
+            } // end while repeatOptions
             // do CreateLoftedObjectX
             BlockTable acBlkTbl;
             acBlkTbl = acTrans.GetObject(acCurDb.BlockTableId,
@@ -162,17 +162,17 @@ namespace SweepX_LoftX
                 if (soSorSu == true)
                 {
                     Solid3d solidObj = new Solid3d();
-                    if (isSecOnly3 == true) { solidObj.CreateLoftedSolid(objList.ToArray(), new Entity[0], null, optBuilder.ToLoftOptions()); }
-                    else if (isGuids3 == true) { solidObj.CreateLoftedSolid(objList.ToArray(), lpList.ToArray(), null, optBuilder.ToLoftOptions()); }
-                    else if (isPath3 == true) { solidObj.CreateLoftedSolid(objList.ToArray(), new Entity[0], acLoftCurv, optBuilder.ToLoftOptions()); }
+                    if (isSecOnly == true) { solidObj.CreateLoftedSolid(objList.ToArray(), new Entity[0], null, optBuilder.ToLoftOptions()); }
+                    else if (isGuides == true) { solidObj.CreateLoftedSolid(objList.ToArray(), lpList.ToArray(), null, optBuilder.ToLoftOptions()); }
+                    else if (isPath == true) { solidObj.CreateLoftedSolid(objList.ToArray(), new Entity[0], acLoftCurv, optBuilder.ToLoftOptions()); }
                     obj = solidObj;
                 }
                 else
                 {
                      LoftedSurface loftedSurfaceObj = new LoftedSurface();
-                    if (isSecOnly3 == true) { loftedSurfaceObj.CreateLoftedSurface(objList.ToArray(), null, null, optBuilder.ToLoftOptions()); }
-                    else if (isGuids3 == true) { loftedSurfaceObj.CreateLoftedSurface(objList.ToArray(), lpList.ToArray(), null, optBuilder.ToLoftOptions()); }
-                    else if (isPath3 == true) { loftedSurfaceObj.CreateLoftedSurface(objList.ToArray(), new Entity[0], acLoftCurv, optBuilder.ToLoftOptions()); }
+                    if (isSecOnly == true) { loftedSurfaceObj.CreateLoftedSurface(objList.ToArray(), null, null, optBuilder.ToLoftOptions()); }
+                    else if (isGuides == true) { loftedSurfaceObj.CreateLoftedSurface(objList.ToArray(), lpList.ToArray(), null, optBuilder.ToLoftOptions()); }
+                    else if (isPath == true) { loftedSurfaceObj.CreateLoftedSurface(objList.ToArray(), new Entity[0], acLoftCurv, optBuilder.ToLoftOptions()); }
                     obj = loftedSurfaceObj;
                 }
                 obj.SetDatabaseDefaults(acCurDb);
@@ -226,17 +226,17 @@ namespace SweepX_LoftX
             optBuilder.Align = SweepOptionsAlignOption.AlignSweepEntityToPath; // AlignSweepEntityToPath default
             optBuilder.Bank = false; // press up against 3d curve
             // ask to select path
-            PromptEntityOptions acEnOpts2 = new PromptEntityOptions("");
-            acEnOpts2.AllowNone = false;
-            acEnOpts2.Message = "\nSelect path along which to sweep";
-            acEnOpts2.SetRejectMessage("\nEntity must be a Curve.");
-            PromptEntityResult acEnRes2 = acDocEd.GetEntity(acEnOpts2);
-            if (acEnRes2.Status == PromptStatus.Cancel) return;
-            if (acEnRes2.Status == PromptStatus.Error) return;
+            PromptEntityOptions acEnOptsPath = new PromptEntityOptions("");
+            acEnOptsPath.AllowNone = false;
+            acEnOptsPath.Message = "\nSelect path along which to sweep";
+            acEnOptsPath.SetRejectMessage("\nEntity must be a Curve.");
+            PromptEntityResult acEnResPath = acDocEd.GetEntity(acEnOptsPath);
+            if (acEnResPath.Status == PromptStatus.Cancel) return;
+            if (acEnResPath.Status == PromptStatus.Error) return;
 
             // Sweep options: Align Bank Scale Twist Draft-angle STart-draft-distance ENd-draft-distance
-            bool repeat5 = true;
-            while (repeat5 == true)
+            bool repeatOptions = true;
+            while (repeatOptions == true)
             {
                 PromptKeywordOptions pKeoSweep = new PromptKeywordOptions("")
                 {
@@ -254,9 +254,9 @@ namespace SweepX_LoftX
                 PromptResult pmtResSweep = acDocEd.GetKeywords(pKeoSweep);
                 if (pmtResSweep.StringResult == "Alignment")
                 {
-                    bool repeat6 = true;
+                    bool repeatAlign = true;
                     acDocEd.WriteMessage("\nAlign SweepEntity To Path/No Alignment/Translate Path To SweepEntity/Translate SweepEntity To Path");
-                    while (repeat6 == true)
+                    while (repeatAlign == true)
                     {
                         PromptKeywordOptions pKeoAlign = new PromptKeywordOptions("")
                         {
@@ -272,8 +272,8 @@ namespace SweepX_LoftX
                         else if (pkeResAl.StringResult == "No") { optBuilder.Align = SweepOptionsAlignOption.NoAlignment; }
                         else if (pkeResAl.StringResult == "TP2e") { optBuilder.Align = SweepOptionsAlignOption.TranslatePathToSweepEntity; }
                         else if (pkeResAl.StringResult == "TE2p") { optBuilder.Align = SweepOptionsAlignOption.TranslateSweepEntityToPath; }
-                        else repeat6 = false;
-                    }   // end while repeat6
+                        else repeatAlign = false;
+                    }   // end while repeatAlign
                 }
                 else if (pmtResSweep.StringResult == "Basepoint")
                 {
@@ -314,9 +314,9 @@ namespace SweepX_LoftX
                 {
                     optBuilder.EndDraftDist = acDocEd.GetDouble("\nEnd draft distance :").Value;
                 } // end sweep option
-                else repeat5 = false;
-            } // end while repeat5
-            ObjectId idPath = acEnRes2.ObjectId;
+                else repeatOptions = false;
+            } // end while repeatOptions
+            ObjectId idPath = acEnResPath.ObjectId;
             var tmpPath = acTrans.GetObject(idPath, OpenMode.ForRead) as Curve;
 
             if (tmpPath == null)
@@ -399,15 +399,15 @@ namespace SweepX_LoftX
                 var insteadOfEntityID = acTrans.GetObject(acSSObjIds[i], OpenMode.ForRead) as Entity;
                 extrudeEntityIDs[i] = insteadOfEntityID; // array of selected sweep profiles (planar curves), each to be openned for read for later access in processing 
             }
-            PromptEntityResult acEnRes2 = null;
+            PromptEntityResult acEnResPath = null;
             // ask to specify height
-            bool repeat4 = true;
-            bool isPath4 = false;
+            bool repeatHeight = true;
+            bool isPath = false;
             Vector3d vectream;
             vectream = new Vector3d();
             double globHei = 0;
             double tapAngle = 0;
-            while (repeat4 == true)
+            while (repeatHeight == true)
             {
                 PromptDoubleOptions pDoOptTall = new PromptDoubleOptions("") // ask for height
                 {
@@ -433,7 +433,7 @@ namespace SweepX_LoftX
                             var extrStrtPt = acDocEd.GetPoint("Start point of extrusion direction :").Value;
                             var extrEndPt = acDocEd.GetPoint("End point of extrusion direction :").Value;
                             vectream = new Vector3d(extrEndPt.X - extrStrtPt.X, extrEndPt.Y - extrStrtPt.Y, extrEndPt.Z - extrStrtPt.Z);
-                            repeat4 = false;
+                            repeatHeight = false;
                             break;
                         case "Path":
                             PromptEntityOptions peoPath = new PromptEntityOptions("")
@@ -442,11 +442,11 @@ namespace SweepX_LoftX
                                 Message = "\nSelect path along which to extrude",
                             };
                             peoPath.SetRejectMessage("\nEntity must be a Curve.");
-                            acEnRes2 = acDocEd.GetEntity(peoPath);
-                            if (acEnRes2.Status == PromptStatus.Cancel) return;
-                            if (acEnRes2.Status == PromptStatus.Error) return;
-                            else isPath4 = true;
-                            repeat4 = false;
+                            acEnResPath = acDocEd.GetEntity(peoPath);
+                            if (acEnResPath.Status == PromptStatus.Cancel) return;
+                            if (acEnResPath.Status == PromptStatus.Error) return;
+                            else isPath = true;
+                            repeatHeight = false;
                             break;
                         case "Taper-angle":
                             tapAngle = acDocEd.GetAngle("\nTaper Angle for extrusion :").Value;
@@ -457,9 +457,9 @@ namespace SweepX_LoftX
                 else if (pdoHeight.Status == PromptStatus.OK)
                 {
                     globHei = pdoHeight.Value;
-                    repeat4 = false;
+                    repeatHeight = false;
                 }
-            } // end while repeat 4            
+            } // end while repeatHeight
             SweepOptionsBuilder optBuilder = new SweepOptionsBuilder();
             BlockTable acBlkTbl;
             acBlkTbl = acTrans.GetObject(acCurDb.BlockTableId,
@@ -493,9 +493,9 @@ namespace SweepX_LoftX
                         {
                             optBuilder.DraftAngle = tapAngle;
                         }
-                        if (isPath4 == true)
+                        if (isPath == true)
                         {
-                            ObjectId idPath = acEnRes2.ObjectId;
+                            ObjectId idPath = acEnResPath.ObjectId;
                             var tmpPath = acTrans.GetObject(idPath, OpenMode.ForRead) as Curve;
                             if (tmpPath == null)
                             {
@@ -1154,30 +1154,30 @@ namespace SweepX_LoftX
                 BlockTableRecord acBlkTblRec;
                 acBlkTblRec = acTrans.GetObject(acBlkTbl[BlockTableRecord.ModelSpace],
                                                 OpenMode.ForWrite, false) as BlockTableRecord;
-                var body1 = acTrans.GetObject(idInSoSu, OpenMode.ForRead) as Surface;
+                var intersectingSurface = acTrans.GetObject(idInSoSu, OpenMode.ForRead) as Surface;
                 Entity[] intersections = null;
                 foreach (ObjectId id in ids)
                 {
                     if (id.ObjectClass.DxfName == "SURFACE" || id.ObjectClass.DxfName == "LOFTEDSURFACE" || id.ObjectClass.DxfName == "SWEPTSURFACE" || id.ObjectClass.DxfName == "PLANESURFACE" || id.ObjectClass.DxfName == "REVOLVEDSURFACE" || id.ObjectClass.DxfName == "EXTRUDEDSURFACE" || id.ObjectClass.DxfName == "NURBSURFACE" || id.ObjectClass.DxfName == "BODY")
                     {
                         var surfaceObj = acTrans.GetObject(id, OpenMode.ForRead) as Surface;
-                        if (surfaceObj == null || body1 == null)
+                        if (surfaceObj == null || intersectingSurface == null)
                         {
                             acDocEd.WriteMessage("\nProblem opening the selected entities.");
                             return;
                         }
 
-                        intersections = body1.BooleanIntersect(surfaceObj);
+                        intersections = intersectingSurface.BooleanIntersect(surfaceObj);
                     }
                     else if (id.ObjectClass == RXObject.GetClass(typeof(Solid3d)))
                     {
                         var solidObj = acTrans.GetObject(id, OpenMode.ForWrite) as Solid3d;
-                        if (solidObj == null || body1 == null)
+                        if (solidObj == null || intersectingSurface == null)
                         {
                             acDocEd.WriteMessage("\nProblem opening the selected entities.");
                             return;
                         }
-                        intersections = body1.BooleanIntersect(solidObj);
+                        intersections = intersectingSurface.BooleanIntersect(solidObj);
                     }
                     if (intersections != null)
                     {
