@@ -27,7 +27,7 @@ namespace SweepX_LoftX
             PrOpSorSo.Keywords.Add("SUrface");
             PrOpSorSo.Keywords.Default = "SOlid";
             PromptResult pKResSorSo = acDocEd.GetKeywords(PrOpSorSo);
-            bool soSorSu = (pKResSorSo.StringResult == "SOlid") ? true : false;
+            bool isSolid = pKResSorSo.StringResult == "SOlid";
             // ask to select merging curves / regions
             PromptSelectionOptions selCrvRegs = new PromptSelectionOptions(); // Select cross sections only !
             selCrvRegs.MessageForAdding = "\nSelect cross sections (Regions or Curves) in lofting order ";
@@ -159,7 +159,7 @@ namespace SweepX_LoftX
             try
             {
                 Entity obj;
-                if (soSorSu == true)
+                if (isSolid == true)
                 {
                     Solid3d solidObj = new Solid3d();
                     if (isSecOnly == true) { solidObj.CreateLoftedSolid(objList.ToArray(), new Entity[0], null, optBuilder.ToLoftOptions()); }
@@ -206,7 +206,7 @@ namespace SweepX_LoftX
             PrOpSorSo.Keywords.Add("SUrface");
             PrOpSorSo.Keywords.Default = "SOlid";
             PromptResult pKResSorSo = acDocEd.GetKeywords(PrOpSorSo);
-            bool soSorSu = (pKResSorSo.StringResult == "SOlid") ? true : false;
+            bool isSolid = pKResSorSo.StringResult == "SOlid";
             // ask to select sweep curves / regions
             PromptSelectionOptions acSSPrOpts = new PromptSelectionOptions();
             acSSPrOpts.MessageForAdding = "\nSelect profile-curves (Regions or Planar Curves) to SWEEP:";
@@ -340,7 +340,7 @@ namespace SweepX_LoftX
                         return;
                     }
                     Entity obj;
-                    if (soSorSu == true)
+                    if (isSolid == true)
                     {
                         Solid3d solidObj = new Solid3d();
                         solidObj.CreateSweptSolid(sweepEntity, tmpPath, optBuilder.ToSweepOptions());
@@ -383,7 +383,7 @@ namespace SweepX_LoftX
             pKeoSorSo.Keywords.Add("SUrface");
             pKeoSorSo.Keywords.Default = "SUrface";
             PromptResult pkeResSoSu = acDocEd.GetKeywords(pKeoSorSo);
-            bool soSorSu = (pkeResSoSu.StringResult == "SOlid") ? true : false;
+            bool isSolid = pkeResSoSu.StringResult == "SOlid";
             // ask to select extrusion curves / regions
             PromptSelectionOptions acSSeOpts = new PromptSelectionOptions();
             acSSeOpts.MessageForAdding = "\nSelect profile-curves (Regions or Curves) to EXTRUDE:";
@@ -416,7 +416,7 @@ namespace SweepX_LoftX
                     AllowNone = true,
                 };
                 pDoOptTall.Keywords.Add("Direction");
-                if (soSorSu == true)
+                if (isSolid == true)
                 {
                     pDoOptTall.Keywords.Add("Path");
                 }
@@ -486,7 +486,7 @@ namespace SweepX_LoftX
                         vectream = new Vector3d(0, 0, globHei);
                     }
                     // strictly planar curves can be extruded to 3D solids (warning if not: Outer wire must be non-null and on the plane of the extrude profile!)
-                    if (soSorSu == true && extrEntity.IsPlanar == true) // solid
+                    if (isSolid == true && extrEntity.IsPlanar == true) // solid
                     {
                         Solid3d solidObj = new Solid3d();
                         if (tapAngle != 0)
@@ -763,7 +763,7 @@ namespace SweepX_LoftX
             PrOptb.Keywords.Add("Surface");
             PrOptb.Keywords.Default = "Plane";
             PromptResult pkRes2s = acDocEd.GetKeywords(PrOptb);
-            bool isplane = (pkRes2s.StringResult == "Plane") ? true : false;
+            bool isplane = pkRes2s.StringResult == "Plane";
 
             try
             {
@@ -1049,7 +1049,7 @@ namespace SweepX_LoftX
             keoThSid.Keywords.Add("Single");
             keoThSid.Keywords.Default = "Single";
             PromptResult pkeResThSi = acDocEd.GetKeywords(keoThSid);
-            bool istwosides = (pkeResThSi.StringResult == "Both") ? true : false;
+            bool istwosides = pkeResThSi.StringResult == "Both";
             try
             {
                 
@@ -1409,8 +1409,8 @@ namespace SweepX_LoftX
             pKeUnSoSu.Keywords.Add("SUrfaces");
             pKeUnSoSu.Keywords.Default = "SUrfaces";
             PromptResult pkeResUnSoSu = acDocEd.GetKeywords(pKeUnSoSu);
-            bool isSudice = (pkeResUnSoSu.StringResult == "SUrfaces") ? true : false;
-            if (isSudice == true)
+            bool isSurfaces = pkeResUnSoSu.StringResult == "SUrfaces";
+            if (isSurfaces == true)
             {
                 // select surfaces
                 PromptSelectionOptions pSeOptSud = new PromptSelectionOptions();
@@ -1474,7 +1474,7 @@ namespace SweepX_LoftX
                     }
 
                 }// end 
-            } // end isSudice
+            } // end isSurfaces
             else
             {
                 // select solids
