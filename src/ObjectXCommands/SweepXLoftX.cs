@@ -216,11 +216,10 @@ namespace SweepX_LoftX
             if (acSSPrRes.Status == PromptStatus.Error) return;
             SelectionSet acSSet = acSSPrRes.Value;
             ObjectId[] acSSObjIds = acSSet.GetObjectIds();
-            Entity[] insteadOfEntityIDs = new Entity[acSSet.Count];
+            Entity[] sweepProfiles = new Entity[acSSet.Count];
             for (int i = 0; i < acSSet.Count; i++)
             {
-                var insteadOfEntityID = acTrans.GetObject(acSSObjIds[i], OpenMode.ForRead) as Entity;
-                insteadOfEntityIDs[i] = insteadOfEntityID; // array of selected sweep profiles (planar curves only without crossing lines), each to be openned for read for later conditional access in processing 
+                sweepProfiles[i] = acTrans.GetObject(acSSObjIds[i], OpenMode.ForRead) as Entity; // array of selected sweep profiles (planar curves only without crossing lines), each to be openned for read for later conditional access in processing 
             }
             SweepOptionsBuilder optBuilder = new SweepOptionsBuilder();
             optBuilder.Align = SweepOptionsAlignOption.AlignSweepEntityToPath; // AlignSweepEntityToPath default
@@ -332,7 +331,7 @@ namespace SweepX_LoftX
                                             OpenMode.ForWrite) as BlockTableRecord;
             try
             {
-                foreach (Entity sweepEntity in insteadOfEntityIDs)
+                foreach (Entity sweepEntity in sweepProfiles)
                 {
                     if (sweepEntity == null)
                     {
@@ -393,18 +392,16 @@ namespace SweepX_LoftX
             if (acSSPrRes.Status == PromptStatus.Error) return;
             SelectionSet acSSet = acSSPrRes.Value;
             ObjectId[] acSSObjIds = acSSet.GetObjectIds();
-            Entity[] extrudeEntityIDs = new Entity[acSSet.Count];
+            Entity[] extrudeProfiles = new Entity[acSSet.Count];
             for (int i = 0; i < acSSet.Count; i++)
             {
-                var insteadOfEntityID = acTrans.GetObject(acSSObjIds[i], OpenMode.ForRead) as Entity;
-                extrudeEntityIDs[i] = insteadOfEntityID; // array of selected sweep profiles (planar curves), each to be openned for read for later access in processing 
+                extrudeProfiles[i] = acTrans.GetObject(acSSObjIds[i], OpenMode.ForRead) as Entity; // array of selected extrusion profiles (planar curves), each to be openned for read for later access in processing 
             }
             PromptEntityResult acEnResPath = null;
             // ask to specify height
             bool repeatHeight = true;
             bool isPath = false;
-            Vector3d vectream;
-            vectream = new Vector3d();
+            Vector3d extrudeVector = new Vector3d();
             double globHei = 0;
             double tapAngle = 0;
             while (repeatHeight == true)
@@ -432,7 +429,7 @@ namespace SweepX_LoftX
                         case "Direction":
                             var extrStrtPt = acDocEd.GetPoint("Start point of extrusion direction :").Value;
                             var extrEndPt = acDocEd.GetPoint("End point of extrusion direction :").Value;
-                            vectream = new Vector3d(extrEndPt.X - extrStrtPt.X, extrEndPt.Y - extrStrtPt.Y, extrEndPt.Z - extrStrtPt.Z);
+                            extrudeVector = new Vector3d(extrEndPt.X - extrStrtPt.X, extrEndPt.Y - extrStrtPt.Y, extrEndPt.Z - extrStrtPt.Z);
                             repeatHeight = false;
                             break;
                         case "Path":
@@ -469,7 +466,7 @@ namespace SweepX_LoftX
                                             OpenMode.ForWrite) as BlockTableRecord;
             try
             {
-                foreach (Entity extrEntity in extrudeEntityIDs)
+                foreach (Entity extrEntity in extrudeProfiles)
                 {
                     if (extrEntity == null)
                     {
@@ -479,11 +476,11 @@ namespace SweepX_LoftX
                     if (globHei != 0 && extrEntity.IsPlanar == true) //height
                     {
                         // normal to entityplane multiplied by glob height
-                        vectream = extrEntity.GetPlane().Normal.MultiplyBy(globHei);
+                        extrudeVector = extrEntity.GetPlane().Normal.MultiplyBy(globHei);
                     }
                     else if (globHei != 0 && extrEntity.IsPlanar == false)
                     {
-                        vectream = new Vector3d(0, 0, globHei);
+                        extrudeVector = new Vector3d(0, 0, globHei);
                     }
                     // strictly planar curves can be extruded to 3D solids (warning if not: Outer wire must be non-null and on the plane of the extrude profile!)
                     if (isSolid == true && extrEntity.IsPlanar == true) // solid
@@ -523,7 +520,7 @@ namespace SweepX_LoftX
                         }
                         else
                         {
-                            solidObj.CreateExtrudedSolid(extrEntity, vectream, optBuilder.ToSweepOptions());
+                            solidObj.CreateExtrudedSolid(extrEntity, extrudeVector, optBuilder.ToSweepOptions());
                         }
                         solidObj.SetDatabaseDefaults(acCurDb);
                         acBlkTblRec.AppendEntity(solidObj);
@@ -533,7 +530,7 @@ namespace SweepX_LoftX
                     else // surface
                     {
                         ExtrudedSurface extrudedSurfaceObj = new ExtrudedSurface();
-                        extrudedSurfaceObj.CreateExtrudedSurface(extrEntity, vectream, optBuilder.ToSweepOptions());
+                        extrudedSurfaceObj.CreateExtrudedSurface(extrEntity, extrudeVector, optBuilder.ToSweepOptions());
                         if (tapAngle != 0)
                         {
                             extrudedSurfaceObj.TaperAngle = tapAngle;
