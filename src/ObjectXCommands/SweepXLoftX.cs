@@ -507,8 +507,7 @@ namespace SweepX_LoftX
                             {
                                 var curves = new DBObjectCollection();
                                 curves.Add(extrEntity);
-                                var regs = new DBObjectCollection();
-                                regs = Region.CreateFromCurves(curves);
+                                var regs = Region.CreateFromCurves(curves);
                                 var reg = regs[0] as Region;
                                 reg.SetDatabaseDefaults(acCurDb);
                                 acBlkTblRec.AppendEntity(reg);
@@ -632,12 +631,9 @@ namespace SweepX_LoftX
                                 acTrans.AddNewlyCreatedDBObject(f1, true);
                                 acTrans.AddNewlyCreatedDBObject(f2, true);
 
-                                Surface surface = new Surface();
-                                Surface surface2 = new Surface();
+                                Surface surface = Surface.CreateFrom(f1);
 
-                                surface = Surface.CreateFrom(f1);
-
-                                surface2 = Surface.CreateFrom(f2);
+                                Surface surface2 = Surface.CreateFrom(f2);
 
                                 surface.SetDatabaseDefaults(acCurDb);
                                 acBlkTblRec.AppendEntity(surface);
@@ -660,9 +656,7 @@ namespace SweepX_LoftX
                             }
                             else
                             {
-                                Surface surface = new Surface();
-
-                                surface = Surface.CreateFrom(ent);
+                                Surface surface = Surface.CreateFrom(ent);
 
                                 surface.SetDatabaseDefaults(acCurDb);
                                 acBlkTblRec.AppendEntity(surface);
@@ -675,9 +669,7 @@ namespace SweepX_LoftX
 
                         else
                         {
-                            Surface surface = new Surface();
-
-                            surface = Surface.CreateFrom(ent);
+                            Surface surface = Surface.CreateFrom(ent);
 
                             surface.SetDatabaseDefaults(acCurDb);
                             acBlkTblRec.AppendEntity(surface);
@@ -690,9 +682,7 @@ namespace SweepX_LoftX
 
                     else
                     {
-                        Surface surface = new Surface();
-
-                        surface = Surface.CreateFrom(ent);
+                        Surface surface = Surface.CreateFrom(ent);
 
                         surface.SetDatabaseDefaults(acCurDb);
                         acBlkTblRec.AppendEntity(surface);
@@ -1067,7 +1057,7 @@ namespace SweepX_LoftX
                         return;
                     }
 
-                    Solid3d offsSolid = new Solid3d();
+                    Solid3d offsSolid;
                     if (istwosides == true)
                     {
                         offsSolid = surfaceObj.Thicken(thickness, true);
